@@ -1,0 +1,552 @@
+namespace KNmAutodBD
+{
+    using System;
+    using System.Runtime.InteropServices;
+
+    [ComVisible(true), Guid("3382AD24-58C2-486C-AE12-FE9764B4F88D"), ClassInterface(ClassInterfaceType.AutoDual), ProgId("KNmAutodBD.KNmAutod")]
+    public class KNmAutod : IKNmAutod, Midas.IAppServer, IDisposable
+    {
+        private ServiceReference.IKNmAutodWCF com;
+        private object g_data_in;
+        private object g_data_out;
+        private string g_Txterror;
+        private string g_valueA;
+        private string g_valueB;
+        /// <summary>
+        /// User-facing text for a lost or timed-out session. It is appended to the exception type
+        /// name in several COM errors.
+        /// </summary>
+        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            try
+            {
+                object obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                // A null result becomes DBNull so the COM caller receives a Null variant rather
+                // than an empty one. The retry paths below apply the same mapping.
+                if (obj2 == null)
+                {
+                    return DBNull.Value;
+                }
+                return obj2;
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                this.InicializaServer();
+                object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj3 == null)
+                {
+                    return DBNull.Value;
+                }
+                return obj3;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                object obj4 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj4 == null)
+                {
+                    return DBNull.Value;
+                }
+                return obj4;
+            }
+            catch (Exception exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + exception2.Message);
+            }
+        }
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                this.com.ActualizarSalidas(pStCodProg);
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] data;
+            // A Null variant from COM becomes a one-element array holding an empty string, because
+            // the contract expects object[]. Any other value that is not an object[] fails the
+            // cast here, outside the try.
+            if (!(Data is DBNull))
+            {
+                data = (object[])Data;
+            }
+            else
+            {
+                data = new object[] { "" };
+            }
+            try
+            {
+                return this.com.AS_DataRequest(ProviderName, data);
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_DataRequest(ProviderName, data);
+            }
+            catch (TimeoutException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + Message);
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+            try
+            {
+                this.com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException exception2)
+            {
+                throw new COMException(exception2.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (TimeoutException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + Message);
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+                return this.com.AS_GetProviderNames();
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_GetProviderNames();
+            }
+            catch (TimeoutException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + Message);
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            if (CommandText == null)
+            {
+                CommandText = "";
+            }
+            // DBNull is replaced before the array test, so a Null variant ends up wrapped as { ""
+            // } rather than { DBNull }.
+            if (Params is DBNull)
+            {
+                Params = "";
+            }
+            object[] objArray;
+            // An object[] is passed through unchanged. A scalar such as 5 is sent as { 5 }.
+            if ((Params is object[]) && !(Params is DBNull))
+            {
+                objArray = (object[])Params;
+            }
+            else
+            {
+                objArray = new object[] { Params };
+            }
+            try
+            {
+                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                // The caller's Params is always reset to "" after a successful call. Any values
+                // the server returns in objArray are not copied back.
+                Params = "";
+                return obj2;
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                // Same single retry after reconnecting as in AS_ApplyUpdates. A second failure
+                // propagates unwrapped.
+                this.InicializaServer();
+                object obj3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                Params = "";
+                return obj3;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                Params = "";
+                return obj4;
+            }
+            catch (Exception exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + exception2.Message);
+            }
+        }
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (TimeoutException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + Message);
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+                object[] objArray = (object[])pDataIN;
+                this.com.AsignaEmpresa(objArray);
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                object[] objArray;
+                object[] programa = (object[])pArrPrograma;
+                this.com.BuscarPathProgramaArreglo(programa, pStParams, pStTipUsua, pStCodUsua, out objArray);
+                pDataOUT = objArray;
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public System.DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                return this.com.BuscarFechaServidor();
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the channel from the address values saved by Set_Appserver and logs in again
+        /// with the data saved by the last ProgramLogin. Both calls must have run first, or there
+        /// is nothing to replay. A login result of 1 is a failure and is raised with the server's
+        /// error text.
+        /// </summary>
+        private void InicializaServer()
+        {
+            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            // The replayed login writes g_data_out and g_Txterror. Only the error text is read
+            // here.
+            if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
+            {
+                throw new COMException(this.g_Txterror);
+            }
+        }
+
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            object[] objArray;
+            object[] objArray2;
+            int num;
+            object[] objArray3;
+            object[] objArray4;
+            int num2;
+            object[] objArray5;
+            object[] objArray6;
+            int num3;
+            try
+            {
+                objArray = (object[])pDataIN;
+                num = this.com.EjecutarSQL(objArray, out objArray2, out pStError);
+                pDataOUT = objArray2;
+                return num;
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                this.InicializaServer();
+                // pDataIN is cast again inside each retry path because the first cast's variable
+                // belongs to the try block's flow. A non-array input fails in every path.
+                objArray3 = (object[])pDataIN;
+                num2 = this.com.EjecutarSQL(objArray3, out objArray4, out pStError);
+                pDataOUT = objArray4;
+                return num2;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                objArray5 = (object[])pDataIN;
+                num3 = this.com.EjecutarSQL(objArray5, out objArray6, out pStError);
+                pDataOUT = objArray6;
+                return num3;
+            }
+            catch (Exception exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + exception2.Message);
+            }
+        }
+
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                object[] objArray = (object[])pDataIN;
+                return this.com.GenerarRMT(objArray);
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] data;
+            // A Null variant becomes { "" }, matching AS_DataRequest. This operation does not
+            // reconnect on channel errors.
+            if (pDataIN is DBNull)
+            {
+                data = new object[] { "" };
+            }
+            else
+            {
+                data = (object[])pDataIN;
+            }
+            try
+            {
+                object[] objArray;
+                int num = this.com.Generic(data, out objArray);
+                pDataOUT = objArray;
+                return num;
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        private void OnChannelFaulted(object sender, System.EventArgs e)
+        {
+        }
+
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            try
+            {
+                // Saved before the remote call so that InicializaServer can replay this login
+                // after the channel drops, even when this attempt fails.
+                this.g_data_in = p_data_in;
+                object[] pDataIN = (object[])p_data_in;
+                object[] pDataOUT = null;
+                int num = this.com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                p_data_out = pDataOUT;
+                return num;
+            }
+            catch (System.ServiceModel.FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (System.ServiceModel.CommunicationException exception2)
+            {
+                // A dropped channel or timeout during login does not throw. It returns 0, sets the
+                // output to a boxed 0, and puts the exception text in p_txtError. Callers must
+                // read p_txtError as well as the result.
+                p_data_out = 0;
+                p_txtError = exception2.Message;
+                return 0;
+            }
+            catch (TimeoutException exception3)
+            {
+                p_data_out = 0;
+                p_txtError = exception3.Message;
+                return 0;
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.Message);
+            }
+        }
+
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            // These values are kept so that InicializaServer can rebuild the same channel after a
+            // communication failure.
+            this.g_valueA = valueA;
+            this.g_valueB = valueB;
+            this.com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmAutodWCF>(valueA, valueB).Channel;
+        }
+
+        /// <summary>
+        /// A faulted channel is aborted because Close on a faulted channel throws. All other states
+        /// are closed.
+        /// </summary>
+        public void Dispose()
+        {
+            if (this.com != null)
+            {
+                if (((System.ServiceModel.IClientChannel)this.com).State == System.ServiceModel.CommunicationState.Faulted)
+                {
+                    ((System.ServiceModel.IClientChannel)this.com).Abort();
+                }
+                else
+                {
+                    ((System.ServiceModel.IClientChannel)this.com).Close();
+                }
+            }
+        }
+    }
+}

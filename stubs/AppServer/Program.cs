@@ -107,11 +107,7 @@ namespace AppServer
             List<string> found;
             lock (Records)
             {
-                found = this.Lines(ProviderName).Where(line => line.Contains(filter)).ToList();
-            }
-            if (Count >= 0)
-            {
-                found = found.Take(Count).ToList();
+                found = this.Lines(ProviderName).Where(line => line.Contains(filter)).Take(Count >= 0 ? Count : int.MaxValue).ToList();
             }
             RecsOut = found.Count;
             return Bytes(string.Join("\n", found));
@@ -205,7 +201,6 @@ namespace AppServer
         {
             this.CheckLogin();
             List<object> rows = new List<object>();
-            pDataOUT = rows.ToArray();
             try
             {
                 lock (Database)
@@ -230,6 +225,7 @@ namespace AppServer
             }
             catch (SqliteException exception)
             {
+                pDataOUT = new object[0];
                 pStError = exception.Message;
                 return 1;
             }

@@ -357,14 +357,14 @@ namespace KNmAutodBD
         /// Rebuilds the channel from the address values saved by Set_Appserver and logs in again
         /// with the data saved by the last ProgramLogin. Both calls must have run first, or there
         /// is nothing to replay. A login result of 1 is a failure and is raised with the server's
-        /// error text.
+        /// error text, and so is a result of 0 with error text, which is a lost channel or timeout.
         /// </summary>
         private void InicializaServer()
         {
             this.Set_Appserver(this.g_valueA, this.g_valueB);
             // The replayed login writes g_data_out and g_Txterror. Only the error text is read
             // here.
-            if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
+            if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1 || !string.IsNullOrEmpty(this.g_Txterror))
             {
                 throw new COMException(this.g_Txterror);
             }
@@ -524,9 +524,13 @@ namespace KNmAutodBD
         public void Set_Appserver(string valueA, string valueB)
         {
             // These values are kept so that InicializaServer can rebuild the same channel after a
-            // communication failure.
+            // communication failure. The channel it replaces is aborted, since it may be faulted.
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            if (this.com != null)
+            {
+                ((System.ServiceModel.IClientChannel)this.com).Abort();
+            }
             this.com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmAutodWCF>(valueA, valueB).Channel;
         }
 

@@ -22,14 +22,14 @@ namespace KNmAutodBD
         {
             try
             {
-                object obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result becomes DBNull so the COM caller receives a Null variant rather
                 // than an empty one. The retry paths below apply the same mapping.
-                if (obj2 == null)
+                if (result == null)
                 {
                     return DBNull.Value;
                 }
-                return obj2;
+                return result;
             }
             catch (System.ServiceModel.FaultException exception)
             {
@@ -38,22 +38,22 @@ namespace KNmAutodBD
             catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
-                object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj3 == null)
+                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     return DBNull.Value;
                 }
-                return obj3;
+                return result;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                object obj4 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj4 == null)
+                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     return DBNull.Value;
                 }
-                return obj4;
+                return result;
             }
             catch (Exception exception2)
             {
@@ -220,11 +220,11 @@ namespace KNmAutodBD
             }
             try
             {
-                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
                 // The caller's Params is always reset to "" after a successful call. Any values
                 // the server returns in objArray are not copied back.
                 Params = "";
-                return obj2;
+                return result;
             }
             catch (System.ServiceModel.FaultException exception)
             {
@@ -235,16 +235,16 @@ namespace KNmAutodBD
                 // Same single retry after reconnecting as in AS_ApplyUpdates. A second failure
                 // propagates unwrapped.
                 this.InicializaServer();
-                object obj3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
                 Params = "";
-                return obj3;
+                return result;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
                 Params = "";
-                return obj4;
+                return result;
             }
             catch (Exception exception2)
             {
@@ -457,9 +457,9 @@ namespace KNmAutodBD
             try
             {
                 object[] objArray;
-                int num = this.com.Generic(data, out objArray);
+                int result = this.com.Generic(data, out objArray);
                 pDataOUT = objArray;
-                return num;
+                return result;
             }
             catch (System.ServiceModel.FaultException exception)
             {

@@ -210,7 +210,7 @@ namespace KNmAutodBD
             }
             object[] objArray;
             // An object[] is passed through unchanged. A scalar such as 5 is sent as { 5 }.
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
             {
                 objArray = (object[])Params;
             }
@@ -281,8 +281,7 @@ namespace KNmAutodBD
         {
             try
             {
-                object[] objArray = (object[])pDataIN;
-                this.com.AsignaEmpresa(objArray);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException exception)
             {
@@ -307,8 +306,7 @@ namespace KNmAutodBD
             try
             {
                 object[] objArray;
-                object[] programa = (object[])pArrPrograma;
-                this.com.BuscarPathProgramaArreglo(programa, pStParams, pStTipUsua, pStCodUsua, out objArray);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objArray);
                 pDataOUT = objArray;
             }
             catch (System.ServiceModel.FaultException exception)
@@ -372,21 +370,12 @@ namespace KNmAutodBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] objArray;
-            object[] objArray2;
-            int num;
-            object[] objArray3;
-            object[] objArray4;
-            int num2;
-            object[] objArray5;
-            object[] objArray6;
-            int num3;
             try
             {
-                objArray = (object[])pDataIN;
-                num = this.com.EjecutarSQL(objArray, out objArray2, out pStError);
-                pDataOUT = objArray2;
-                return num;
+                object[] objArray;
+                int result = this.com.EjecutarSQL((object[])pDataIN, out objArray, out pStError);
+                pDataOUT = objArray;
+                return result;
             }
             catch (System.ServiceModel.FaultException exception)
             {
@@ -395,20 +384,18 @@ namespace KNmAutodBD
             catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
-                // pDataIN is cast again inside each retry path because the first cast's variable
-                // belongs to the try block's flow. A non-array input fails in every path.
-                objArray3 = (object[])pDataIN;
-                num2 = this.com.EjecutarSQL(objArray3, out objArray4, out pStError);
-                pDataOUT = objArray4;
-                return num2;
+                object[] objArray;
+                int result = this.com.EjecutarSQL((object[])pDataIN, out objArray, out pStError);
+                pDataOUT = objArray;
+                return result;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                objArray5 = (object[])pDataIN;
-                num3 = this.com.EjecutarSQL(objArray5, out objArray6, out pStError);
-                pDataOUT = objArray6;
-                return num3;
+                object[] objArray;
+                int result = this.com.EjecutarSQL((object[])pDataIN, out objArray, out pStError);
+                pDataOUT = objArray;
+                return result;
             }
             catch (Exception exception2)
             {
@@ -420,8 +407,7 @@ namespace KNmAutodBD
         {
             try
             {
-                object[] objArray = (object[])pDataIN;
-                return this.com.GenerarRMT(objArray);
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException exception)
             {
@@ -490,11 +476,10 @@ namespace KNmAutodBD
                 // Saved before the remote call so that InicializaServer can replay this login
                 // after the channel drops, even when this attempt fails.
                 this.g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
-                object[] pDataOUT = null;
-                int num = this.com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                object[] pDataOUT;
+                int result = this.com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
-                return num;
+                return result;
             }
             catch (System.ServiceModel.FaultException exception)
             {
